@@ -1,6 +1,6 @@
 public enum ContentType
 {
-    Normal,
+    Post,
     Viral,
     Brainrot
 }
