@@ -100,6 +100,8 @@ public class ComputerTests : Game
         Assert.True(Vector3.Distance(Player.sittingCameraPoint.position, Player.viewCamera.transform.position) < 0.01f);
         Assert.Contains("[Counter] CARD 1 / 20", Screen);
         Assert.Equal(2, Cards.upkeepAttention);
+        Assert.Single(Object.FindObjectsByType<Camera>(FindObjectsSortMode.None));
+        Assert.Single(Object.FindObjectsByType<UnityEngine.EventSystems.EventSystem>(FindObjectsSortMode.None));
         Assert.Contains("♪ pc_work_music", Screen);
         Assert.DoesNotContain("office_hum", Screen);
         Host.Press(KeyCode.Escape);
