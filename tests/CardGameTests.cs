@@ -67,7 +67,7 @@ public class CardGameTests : Game
         {
             Host.Wait(0.1f);
             shake = System.Math.Max(shake, effects.shakeRoot.anchoredPosition.magnitude);
-            flash = System.Math.Max(flash, effects.flash.color.a);
+            flash = System.Math.Max(flash, System.Math.Min(effects.flash.color.a, effects.glitchBar.color.a));
             corrupted |= effects.titleText.text.EndsWith("_ERR0R.exe");
         }
         Assert.True(shake > 5f && flash > 0.14f && corrupted);

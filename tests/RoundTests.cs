@@ -20,6 +20,8 @@ public class RoundTests : Office
         Assert.Equal(20 + card.monetizeBrainrot, Cards.Brainrot);
         Assert.Contains("[Counter] CARD 2 / 20", Screen);
         Assert.Contains("[Money] MONEY  " + Cards.Money + "  +" + (card.monetizeMoney - 2), Screen);
+        Host.Wait(1f);
+        Assert.Equal(Cards.Money / 100f, Cards.moneyFill.anchorMax.x, 2);
     }
 
     [Fact]
@@ -35,6 +37,9 @@ public class RoundTests : Office
         Assert.Contains("СТАТУС: ПОГОНЯ!", Screen);
         Assert.Matches("♪ chase_music_[12]", Screen);
         Assert.True(Shift.bossChaserTransform.gameObject.activeSelf);
+        Host.Wait(0.5f);
+        Host.Press(KeyCode.E);
+        Assert.Contains("Нельзя садиться за компьютер во время погони!", Screen);
     }
 
     [Fact]

@@ -118,7 +118,8 @@ namespace UnityEngine
                 foreach (Component c in g.components)
                 {
                     Component cc = (Component)c.CloneRaw();
-                    cc.OnCloned();
+                    if (cc is MonoBehaviour mb) mb.awoken = mb.started = false;
+                    if (cc is UI.Button button) button.onClick = new UI.Button.ButtonClickedEvent();
                     map[c] = cc;
                     copy.components.Add(cc);
                 }

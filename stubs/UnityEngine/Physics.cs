@@ -1,4 +1,4 @@
-// Stand-in of Unity: box colliders, raycasts, trigger messages and a CharacterController on a flat floor at y = 0.
+// Stand-in of Unity: box colliders (the only ones that rays and triggers meet), raycasts, trigger messages and a CharacterController on a flat floor at y = 0.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,8 +15,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-        internal virtual bool Contains(Vector3 point) => false;
-        internal virtual bool Raycast(Ray ray, out float distance) { distance = 0f; return false; }
     }
 
     public sealed class BoxCollider : Collider
@@ -26,14 +24,14 @@ namespace UnityEngine
 
         Vector3 ToLocal(Vector3 point) => Quaternion.Inverse(transform.rotation) * (point - transform.position) - center;
 
-        internal override bool Contains(Vector3 point)
+        internal bool Contains(Vector3 point)
         {
             Vector3 p = ToLocal(point);
             return Mathf.Abs(p.x) <= size.x / 2f && Mathf.Abs(p.y) <= size.y / 2f && Mathf.Abs(p.z) <= size.z / 2f;
         }
 
         // Slab test in the box's own frame; a ray that starts inside does not hit it.
-        internal override bool Raycast(Ray ray, out float distance)
+        internal bool Raycast(Ray ray, out float distance)
         {
             Vector3 o = ToLocal(ray.origin), d = Quaternion.Inverse(transform.rotation) * ray.direction;
             float[] origin = { o.x, o.y, o.z }, direction = { d.x, d.y, d.z }, half = { size.x / 2f, size.y / 2f, size.z / 2f };
@@ -56,7 +54,7 @@ namespace UnityEngine
 
     public sealed class CharacterController : Collider
     {
-        internal readonly HashSet<Collider> inside = new HashSet<Collider>();
+        internal readonly HashSet<BoxCollider> inside = new HashSet<BoxCollider>();
         public bool isGrounded { get; private set; }
 
         public void Move(Vector3 motion)
@@ -77,7 +75,7 @@ namespace UnityEngine
         {
             hitInfo = default;
             bool found = false;
-            foreach (Collider c in Object.FindObjectsByType<Collider>(FindObjectsSortMode.None))
+            foreach (BoxCollider c in Object.FindObjectsByType<BoxCollider>(FindObjectsSortMode.None))
             {
                 if (c.enabled && c.Raycast(ray, out float d) && d <= maxDistance && (!found || d < hitInfo.distance))
                 {
@@ -91,12 +89,12 @@ namespace UnityEngine
         // Enter and exit messages for each controller against each active trigger.
         internal static void Step()
         {
-            List<Collider> triggers = Object.FindObjectsByType<Collider>(FindObjectsSortMode.None).Where(c => c.isTrigger && c.enabled).ToList();
+            List<BoxCollider> triggers = Object.FindObjectsByType<BoxCollider>(FindObjectsSortMode.None).Where(c => c.isTrigger && c.enabled).ToList();
             foreach (CharacterController controller in Object.FindObjectsByType<CharacterController>(FindObjectsSortMode.None))
             {
                 controller.inside.RemoveWhere(t => !triggers.Contains(t));
                 if (!controller.enabled) continue;
-                foreach (Collider trigger in triggers)
+                foreach (BoxCollider trigger in triggers)
                 {
                     bool now = trigger.Contains(controller.transform.position);
                     if (now == controller.inside.Contains(trigger)) continue;

@@ -28,7 +28,6 @@ namespace UnityEngine.UI
         }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        internal override void OnCloned() { onClick = new ButtonClickedEvent(); }
     }
 }
 
