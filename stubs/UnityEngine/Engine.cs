@@ -22,8 +22,7 @@ namespace UnityEngine
             Console.Error.WriteLine(e);
         }
 
-        static List<MonoBehaviour> Live() => objects.Where(g => g.scene != null && g.activeInHierarchy)
-            .SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+        static MonoBehaviour[] Live() => Object.FindObjectsByType<MonoBehaviour>(FindObjectsSortMode.None);
 
         // Awake once, when the object is first active in a loaded scene.
         internal static void Wake(GameObject go)
@@ -31,7 +30,7 @@ namespace UnityEngine
             if (go.scene == null || go.scene == SceneManager.building || !go.activeInHierarchy) return;
             foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList())
             {
-                if (mb.awoken || mb.destroyed) continue;
+                if (mb.awoken) continue;
                 mb.awoken = true;
                 mb.Send("Awake");
             }
@@ -47,7 +46,7 @@ namespace UnityEngine
             {
                 if (mb.awoken && !mb.started && mb.isActiveAndEnabled) { mb.started = true; mb.Send("Start"); }
             }
-            foreach (MonoBehaviour mb in Live()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) mb.Send("Update");
+            foreach (MonoBehaviour mb in Live()) if (mb.started && mb.isActiveAndEnabled) mb.Send("Update");
 
             foreach (Coroutine c in coroutines.ToList())
             {
@@ -61,7 +60,6 @@ namespace UnityEngine
             FlushDestroyed();
             GUI.drawn.Clear();
             foreach (MonoBehaviour mb in Live()) if (mb.started && mb.isActiveAndEnabled) mb.Send("OnGUI");
-            Canvas.ForceUpdateCanvases();
         }
 
         internal static void Advance(Coroutine c)
@@ -171,7 +169,6 @@ namespace UnityEngine
             Time.Reset();
             Input.Release();
             GUI.drawn.Clear();
-            Canvas.shown.Clear();
             Application.quitRequested = false;
             Cursor.lockState = CursorLockMode.None;
             Cursor.visible = true;

@@ -73,6 +73,7 @@ namespace UnityEngine
 
         public static string Screen()
         {
+            Canvas.ForceUpdateCanvases();
             StringBuilder screen = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "--- {0:F1} s ---\n", Time.unscaledTime));
             foreach (string line in Canvas.shown.Concat(GUI.drawn)) screen.Append(line).Append('\n');
             foreach (AudioSource source in Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None))
