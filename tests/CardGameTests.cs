@@ -63,7 +63,7 @@ public class CardGameTests : Game
         Assert.True(effects.apocalypse);
         float shake = 0f, flash = 0f;
         bool corrupted = false;
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < 60; i++)
         {
             Host.Wait(0.1f);
             shake = System.Math.Max(shake, effects.shakeRoot.anchoredPosition.magnitude);

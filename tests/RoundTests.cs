@@ -20,6 +20,8 @@ public class RoundTests : Office
         Assert.Equal(20 + card.monetizeBrainrot, Cards.Brainrot);
         Assert.Contains("[Counter] CARD 2 / 20", Screen);
         Assert.Contains("[Money] MONEY  " + Cards.Money + "  +" + (card.monetizeMoney - 2), Screen);
+        Assert.True(Host.Button("MONETIZE"));
+        Assert.Contains("[Counter] CARD 3 / 20", Screen);
         Host.Wait(1f);
         Assert.Equal(Cards.Money / 100f, Cards.moneyFill.anchorMax.x, 2);
     }

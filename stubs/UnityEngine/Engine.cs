@@ -67,7 +67,13 @@ namespace UnityEngine
             bool more;
             try { more = c.routine.MoveNext(); }
             catch (Exception e) { Report(e); more = false; }
-            if (!more) { c.done = true; return; }
+            if (!more)
+            {
+                // As in Unity, a coroutine waiting on this one goes on in the same frame.
+                c.done = true;
+                foreach (Coroutine waiter in coroutines.Where(w => w.inner == c && !w.done).ToList()) Advance(waiter);
+                return;
+            }
 
             object wait = c.routine.Current;
             c.resumeFrame = frame + 1;
