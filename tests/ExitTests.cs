@@ -29,7 +29,10 @@ public class ExitTests : Office
         LoseRound();
         LoseRound(false);
         Host.Wait(0.6f);
-        UseExitDoor(2f, KeyCode.W, KeyCode.LeftShift);
+        Turn(180f);
+        Host.Hold(2f, KeyCode.W, KeyCode.LeftShift);
+        Host.Wait(2f); // the boss is 3 m behind as the door opens, and it takes 1 s
+        Host.Press(KeyCode.E);
         Host.Wait(0.5f);
         Assert.Contains("[BlackScreenText] ДЕНЬ ЗАВЕРШЕН УСПЕШНО! / Переход к следующей смене...", Screen);
         Host.Wait(2f);

@@ -73,10 +73,10 @@ public abstract class Office : Game
         Host.Wait(1f);
     }
 
-    protected static void UseExitDoor(float seconds = 4f, params KeyCode[] keys)
+    protected static void UseExitDoor()
     {
         Turn(180f);
-        Host.Hold(seconds, keys.Length > 0 ? keys : new[] { KeyCode.W });
+        Host.Hold(4f, KeyCode.W);
         Host.Press(KeyCode.E);
     }
 

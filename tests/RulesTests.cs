@@ -85,6 +85,17 @@ public class BossRules : Office
     }
 
     [Fact]
+    public void WithoutACorridorBossTheNextShiftNeedsNoTalk()
+    {
+        Shift.bossCorridorObject.SetActive(false);
+        Shift.bossCorridorObject = null;
+        Shift.StartShift(1);
+        Host.Hold(1f, KeyCode.W);
+        SitAtComputer();
+        Assert.Contains("[Counter] CARD 1 / 23", Screen);
+    }
+
+    [Fact]
     public void ElevatorCalledDuringTheChaseWaitsTheShiftsTime()
     {
         Shift.StartShift(2);

@@ -253,7 +253,7 @@ public class OfficeShiftManager : MonoBehaviour
         currentLevelIndex = Mathf.Clamp(levelIdx, 0, levels.Length - 1);
         shiftCompleted = false;
         mistakesCount = 0;
-        metBossInPrologue = false;
+        metBossInPrologue = bossCorridorObject == null;
         hasSatAtComputerOnce = false;
         inDialogue = false;
         playerInRangeToTalk = false;
@@ -809,6 +809,7 @@ public class OfficeShiftManager : MonoBehaviour
     private void AdvanceOrFinishGame(bool success, string message)
     {
         StopAllAudio();
+        bossState = BossState.PrologueCorridor;
         if (player != null) player.inputBlocked = true;
 
         if (currentLevelIndex < levels.Length - 1)
