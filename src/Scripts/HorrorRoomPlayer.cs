@@ -220,9 +220,8 @@ public class HorrorRoomPlayer : MonoBehaviour
                 else
                 {
                     Vector2 mouseDelta = RoomControls.MouseMovement();
-                    float sensitivity = mouseSensitivity;
-                    transform.Rotate(0f, mouseDelta.x * sensitivity, 0f);
-                    pitch = Mathf.Clamp(pitch - mouseDelta.y * sensitivity, -80f, 80f);
+                    transform.Rotate(0f, mouseDelta.x * mouseSensitivity, 0f);
+                    pitch = Mathf.Clamp(pitch - mouseDelta.y * mouseSensitivity, -80f, 80f);
 
                     Vector2 input = RoomControls.Movement();
                     bool sprinting = RoomControls.SprintPressed() && input.sqrMagnitude > 0.01f && currentStamina > 0f;
