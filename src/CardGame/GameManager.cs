@@ -352,5 +352,5 @@ public class GameManager : MonoBehaviour
     static void SetFill(RectTransform fill, float amount) { if (fill != null) fill.anchorMax = new Vector2(Mathf.Clamp01(amount), 1f); }
     static string Delta(int d, bool upIsGood) { if (d == 0) return ""; string color = (d > 0) == upIsGood ? "#33ff66" : "#ff4466"; return "  <color=" + color + ">" + (d > 0 ? "+" : "") + d + "</color>"; }
     IEnumerator ScaleTo(Transform t, float from, float to, float duration) { for (float k = 0f; k < duration; k += Time.deltaTime) { t.localScale = Vector3.one * Mathf.Lerp(from, to, k / duration); yield return null; } t.localScale = Vector3.one * to; }
-    IEnumerator Punch(Transform t) { float duration = 0.12f; for (float k = 0f; k < duration; k += Time.deltaTime) { t.localScale = Vector3.one * (1f + 0.15f * Mathf.Sin(k / duration * 3.1415927f)); yield return null; } t.localScale = Vector3.one; }
+    IEnumerator Punch(Transform t) { float duration = 0.12f; for (float k = 0f; k < duration; k += Time.deltaTime) { t.localScale = Vector3.one * (1f + 0.15f * Mathf.Sin(k / duration * Mathf.PI)); yield return null; } t.localScale = Vector3.one; }
 }
