@@ -95,7 +95,7 @@ public class GameManager : MonoBehaviour
     {
         Instance = this;
 
-        // ЖЕСТКИЙ ФИКС ДВУХ ЭКРАНОВ: Отключаем конфликтующие камеры и EventSystem'ы автомата
+        // Отключаем конфликтующие камеры и EventSystem'ы автомата
         if (OfficeShiftManager.Instance != null)
         {
             // 1. Ищем и выключаем второй лишний фоновый вид из автомата
