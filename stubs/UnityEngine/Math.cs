@@ -181,7 +181,7 @@ namespace UnityEngine
         {
             get
             {
-                float angle = value * 2f * (float)Math.PI, radius = Mathf.Sqrt(value);
+                float angle = value * 2f * Mathf.PI, radius = Mathf.Sqrt(value);
                 return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
             }
         }
